@@ -112,7 +112,7 @@ public class PlayerControl : MonoBehaviour
     // at the same time.
     rigidbody.velocity = Vector3.zero;
     rigidbody.angularVelocity = Vector3.zero;
-    // randRot returns plus or minus 2 to 4, giving a slow idle spin around X and Z.
+    // randRot returns plus or minus 2.0 to 4.9, giving a slow idle spin around X and Z.
     rigidbody.AddTorque(randRot(), 0, randRot());
   }
 
@@ -385,8 +385,8 @@ public class PlayerControl : MonoBehaviour
                                   randDist,
                                   RightWall.position.z);
 
-        // Uses the raw quaternion y component as an angle in degrees, not as an Euler angle.
-        wallRight.GetComponent<Transform>().eulerAngles = new Vector3(0, RightWall.rotation.y, 0);
+        // Each copy takes its base wall's yaw.
+        wallRight.GetComponent<Transform>().eulerAngles = new Vector3(0, RightWall.eulerAngles.y, 0);
         wallRight.GetComponent<Transform>().position = posR;
         wallRight.GetComponent<WallBehaviour>().Player = transform;
 
@@ -395,7 +395,7 @@ public class PlayerControl : MonoBehaviour
                                   randDist,
                                   LeftWall.position.z);
 
-        wallLeft.GetComponent<Transform>().eulerAngles = new Vector3(0, LeftWall.rotation.y, 0);
+        wallLeft.GetComponent<Transform>().eulerAngles = new Vector3(0, LeftWall.eulerAngles.y, 0);
         wallLeft.GetComponent<Transform>().position = posL;
         wallLeft.GetComponent<WallBehaviour>().Player = transform;
 
@@ -499,8 +499,8 @@ public class PlayerControl : MonoBehaviour
   // Random rotation speed for crashing
   private float randRot()
   {
-    // Integer division: Range(20, 50) gives 20 to 49, so the result is 2, 3 or 4 only.
-    float random = UnityEngine.Random.Range(20, 50) / 10;
+    // Range(20, 50) gives 20 to 49, so the result is 2.0 to 4.9.
+    float random = UnityEngine.Random.Range(20, 50) / 10f;
 
     if (UnityEngine.Random.Range(0, 2) == 1)
     {

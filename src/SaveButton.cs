@@ -50,7 +50,7 @@ public class SaveButton : MonoBehaviour
       "i",
       "o",
       "a",
-      "ü"
+      "u"
     };
 
     for (int i = 0; i < specials.Length; ++i)
