@@ -359,8 +359,7 @@ namespace UnityEngine
         return false;
 
       Input.fire = true;
-      foreach (MonoBehaviour b in target.components.OfType<MonoBehaviour>())
-        send(b, "OnMouseUp");
+      sendAll(target, "OnMouseUp");
       Frame(true);
       return true;
     }
