@@ -167,14 +167,15 @@ public class PlayerControl : MonoBehaviour
     if (GlobalManager.ResumeTap)
     {
       // The resume tap is consumed once here and time starts again 0.3 seconds later, not at once.
-      _resumeTime = Time.time;
+      // Real time, as scaled time stands still while paused.
+      _resumeTime = Time.realtimeSinceStartup;
       GlobalManager.ResumeTap = false;
       _resuming = true;
     }
 
     if (_resuming)
     {
-      float ts = Time.time - _resumeTime;
+      float ts = Time.realtimeSinceStartup - _resumeTime;
 
       // Until this delay passes, timeScale stays where the pause left it and input keeps being
       // ignored.
@@ -510,14 +511,14 @@ public class PlayerControl : MonoBehaviour
   }
 
   /// <summary>
-  /// Ends the round. It can run again while game over, for example on a second collision.
+  /// Ends the round, once: while game over, a second collision does nothing.
   /// </summary>
   private void makeDeath()
   {
-    if (GodMode)
+    if (GodMode || GlobalManager.GameOver)
       return;
 
-    // The score is saved once per round, but RegScore and the death count run on every call.
+    // The score is saved once per round.
     if (!GlobalManager.GameOver)
     {
       GlobalManager.SaveScore(_madeDist);

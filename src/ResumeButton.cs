@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Resumes from the pause menu; PlayerControl.updateResume brings time to full speed 0.3 seconds
-/// after the click.
+/// Resumes from the pause menu; PlayerControl.updateResume starts time again 0.3 seconds after the
+/// click.
 /// </summary>
 public class ResumeButton : MonoBehaviour
 {
@@ -13,7 +13,5 @@ public class ResumeButton : MonoBehaviour
 
     GlobalManager.Pause = false;
     GlobalManager.ResumeTap = true;
-    // Time has to run for the resume delay to pass
-    Time.timeScale = 0.5f;
   }
 }

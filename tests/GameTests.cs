@@ -149,14 +149,18 @@ public class GameTests : IDisposable
   }
 
   [Fact]
-  public void Block_EndsRound()
+  public void Block_EndsRoundOnce()
   {
     Play(true);
     foreach (BlockBehaviour b in UnityEngine.Object.FindObjectsOfType<BlockBehaviour>())
       b.Slide = 0;
+    // Low enough that the body falls back on the ground before the retry
+    UnityEngine.Object.FindObjectsOfType<BlockBehaviour>()[0].InitYPos = 10;
     Run("hold 100");
     Assert.True(GlobalManager.GameOver);
-    Assert.True(Player.position.y < UnityEngine.Object.FindObjectsOfType<BlockBehaviour>().Min(b => b.InitYPos));
+    Assert.Equal(0f, Player.position.y);
+    Assert.Equal("1", Record("deaths"));
+    Assert.Equal(1, Count("Death"));
   }
 
   [Fact]
@@ -211,8 +215,10 @@ public class GameTests : IDisposable
 
     Run("esc", "click Resume");
     Assert.False(GlobalManager.Pause);
-    Assert.True(Time.timeScale < 1);
-    Run("wait 40");
+    y = Player.position.y;
+    Run("wait 10");
+    Assert.Equal(y, Player.position.y);
+    Run("wait 10");
     Assert.Equal(1f, Time.timeScale);
   }
 

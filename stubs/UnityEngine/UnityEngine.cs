@@ -245,6 +245,8 @@ namespace UnityEngine
   public static class Time
   {
     public static float time { get; internal set; }
+    // Unscaled: it runs on while timeScale is 0
+    public static float realtimeSinceStartup { get; internal set; }
     public static float timeScale = 1;
   }
 
@@ -269,8 +271,9 @@ namespace UnityEngine
 
   public static class Application
   {
-    public static string persistentDataPath = Path.Combine(
-      Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "climb");
+    // DoNotVerify: the folder may not exist yet, and FileOps.Save makes it
+    public static string persistentDataPath = Path.Combine(Environment.GetFolderPath(
+      Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.DoNotVerify), "climb");
 
     public static void Quit()
     {
@@ -316,7 +319,7 @@ namespace UnityEngine
       scene.Clear();
       prefabs.Clear();
       _started.Clear();
-      Time.time = 0;
+      Time.time = Time.realtimeSinceStartup = 0;
       Time.timeScale = 1;
       Quitting = false;
     }
@@ -335,6 +338,7 @@ namespace UnityEngine
       Input.inputString = typed;
       float dt = FRAME * Time.timeScale;
       Time.time += dt;
+      Time.realtimeSinceStartup += FRAME;
 
       foreach (Rigidbody body in Object.FindObjectsOfType<Rigidbody>())
         move(body, dt);
