@@ -518,11 +518,7 @@ public class PlayerControl : MonoBehaviour
     if (GodMode || GlobalManager.GameOver)
       return;
 
-    // The score is saved once per round.
-    if (!GlobalManager.GameOver)
-    {
-      GlobalManager.SaveScore(_madeDist);
-    }
+    GlobalManager.SaveScore(_madeDist);
 
     GlobalManager.RegScore();
     GlobalManager.GameOver = true;
