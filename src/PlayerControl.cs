@@ -84,8 +84,8 @@ public class PlayerControl : MonoBehaviour
   // in order to give a three dimensional perspective
   public float WallAdd = 75f;
 
-  // A helper for _originalWall
-  private float _currenWallMin = 38f;
+  // A helper for _originalWallMin
+  private float _currentWallMin = 38f;
 
   // We setup character's status & rotation at the start time
   public void Start()
@@ -100,7 +100,7 @@ public class PlayerControl : MonoBehaviour
 
     // Walls are stacked from the back wall's height, and this value is kept to restore them on
     // reset.
-    _originalWallMin = _currenWallMin = BackWall.position.y;
+    _originalWallMin = _currentWallMin = BackWall.position.y;
 
     // Character shouldn't collide into anything in initial stage
     rigidbody.detectCollisions = false;
@@ -236,10 +236,10 @@ public class PlayerControl : MonoBehaviour
   private void updateDistance()
   {
     // Highest point ever reached; block and wall spawning use it even after a death.
-    float hh = transform.position.y;
+    float height = transform.position.y;
 
-    if (hh > _madeYDist)
-      _madeYDist = hh;
+    if (height > _madeYDist)
+      _madeYDist = height;
 
     if (!GlobalManager.GameOver &&
          GlobalManager.CanPlay)
@@ -282,9 +282,9 @@ public class PlayerControl : MonoBehaviour
 
       // The death line trails 35 units below the highest point reached and never moves down: at
       // height 100 it sits at 65.
-      float hh0 = transform.position.y - 35f;
-      if (hh0 > _criticalLow)
-        _criticalLow = hh0;
+      float deathLine = transform.position.y - 35f;
+      if (deathLine > _criticalLow)
+        _criticalLow = deathLine;
 
       if (transform.position.y < _criticalLow)
       {
@@ -313,7 +313,7 @@ public class PlayerControl : MonoBehaviour
       _madeDist = 0;
       _enoughBlocks = false;
       // Rewinds wall spawning; the old walls go away because DestroyAll is set below.
-      _currenWallMin = _originalWallMin;
+      _currentWallMin = _originalWallMin;
       _enoughWalls = false;
       _canDieOnGround = false;
       Hover = true;
@@ -371,11 +371,11 @@ public class PlayerControl : MonoBehaviour
       // Five layers of back, right and left walls, each WallAdd units above the one before.
       for (int i = 0; i <= 4; i++)
       {
-        float randDist = _currenWallMin + WallAdd;
+        float wallHeight = _currentWallMin + WallAdd;
 
         GameObject wall = (GameObject)Instantiate(Resources.Load("Prefabs/Wall"));
         Vector3 pos = new Vector3(BackWall.position.x,
-                                  randDist,
+                                  wallHeight,
                                   BackWall.position.z);
 
         wall.GetComponent<Transform>().position = pos;
@@ -383,7 +383,7 @@ public class PlayerControl : MonoBehaviour
 
         GameObject wallRight = (GameObject)Instantiate(Resources.Load("Prefabs/Wall"));
         Vector3 posR = new Vector3(RightWall.position.x,
-                                  randDist,
+                                  wallHeight,
                                   RightWall.position.z);
 
         // Each copy takes its base wall's yaw.
@@ -393,19 +393,19 @@ public class PlayerControl : MonoBehaviour
 
         GameObject wallLeft = (GameObject)Instantiate(Resources.Load("Prefabs/Wall"));
         Vector3 posL = new Vector3(LeftWall.position.x,
-                                  randDist,
+                                  wallHeight,
                                   LeftWall.position.z);
 
         wallLeft.GetComponent<Transform>().eulerAngles = new Vector3(0, LeftWall.eulerAngles.y, 0);
         wallLeft.GetComponent<Transform>().position = posL;
         wallLeft.GetComponent<WallBehaviour>().Player = transform;
 
-        _currenWallMin += WallAdd;
+        _currentWallMin += WallAdd;
       }
 
       _enoughWalls = true;
     }
-    else if (_madeYDist > _currenWallMin - 40f)
+    else if (_madeYDist > _currentWallMin - 40f)
     {
       _enoughWalls = false;
     }
@@ -425,10 +425,10 @@ public class PlayerControl : MonoBehaviour
     {
       rigidbody.AddForce(Vector3.up * 150);
 
-      float deltaBeteen = Time.time - _pushSoundTime;
+      float deltaBetween = Time.time - _pushSoundTime;
 
       // Stops the push sound from playing more than about once every 0.7 seconds while holding.
-      if (deltaBeteen > 0.7f)
+      if (deltaBetween > 0.7f)
       {
         audio.PlayOneShot(Push, 1.7f);
         _pushSoundTime = Time.time;
