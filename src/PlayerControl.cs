@@ -262,11 +262,11 @@ public class PlayerControl : MonoBehaviour
       if (transform.position.y > 50f)
       {
         // Light is switched off above height 50 and back on below it.
-        GetComponentInChildren<Light>().light.enabled = false;
+        GetComponentInChildren<Light>().enabled = false;
       }
       else
       {
-        GetComponentInChildren<Light>().light.enabled = true;
+        GetComponentInChildren<Light>().enabled = true;
       }
 
       // The point sound plays once per new whole point, not every frame.

@@ -87,7 +87,6 @@ namespace UnityEngine
     public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
     public Renderer renderer { get { return GetComponent<Renderer>(); } }
     public AudioSource audio { get { return GetComponent<AudioSource>(); } }
-    public Light light { get { return GetComponent<Light>(); } }
 
     public T GetComponent<T>() where T : Component
     {
