@@ -42,7 +42,7 @@ public static class GlobalManager
     CanPlay = GameOver = Pause = ResumeTap = AutoRetry = ShowPoints = ShowHighscores = DestroyAll = ReAlignCamera = false;
     ScoreCount = 0;
     // The sound file existing means sound is off
-    SoundsOn = !FileOps.CheckEx("sound");
+    SoundsOn = !FileOps.CheckEx(SoundButton.SOUNDFILE);
     PlayerName = FileOps.CheckEx(USERFILE) ? FileOps.Read(USERFILE) : string.Empty;
   }
 

@@ -5,7 +5,7 @@ using UnityEngine;
 /// </summary>
 public class SoundButton : MonoBehaviour
 {
-  private const string SOUNDFILE = "sound";
+  public const string SOUNDFILE = "sound";
 
   public Texture On, Off;
 
